@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ActualHurdle : MonoBehaviour {
+
+	public GameObject m_parent;
+
+}

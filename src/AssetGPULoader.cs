@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class AssetGPULoader : MonoBehaviour {
+
+	public Camera activeCamera;
+	RenderTexture _rt;
+
+
+	void Awake(){
+		
+		_rt = new RenderTexture(32, 32, 24);
+		_rt.Create();
+		activeCamera.targetTexture = _rt;
+	}
+
+	void Start () {
+		
+	}
+	
+	public void PreLoadObject(GameObject obj)
+	{
+		SnapshotObject (obj);
+		
+	}
+	
+	private void SnapshotObject(GameObject obj)
+	{
+		obj.SetActive (true);
+
+		activeCamera.targetTexture = _rt;
+		RenderTexture.active = _rt;
+		
+		Vector3 position = obj.transform.position;
+		position+=new Vector3(0f,0.5f,0f);
+		
+		activeCamera.transform.position = position;
+		
+		activeCamera.transform.LookAt(obj.transform.position);
+		
+		activeCamera.Render();
+		
+		activeCamera.targetTexture = null;
+		RenderTexture.active = null;
+
+		obj.SetActive (false);
+	}
+}

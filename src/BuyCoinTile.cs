@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BuyCoinTile : MonoBehaviour {
+
+	public int m_index;
+}
