@@ -6,6 +6,12 @@ using UnityEngine;
 
 public class ButtonState : MonoBehaviour 
 {
+	public enum BUTTON_NORMAL_STATES
+	{
+		NOT_SELECTED = 1,
+		SELECTED = 2,
+	};
+
 	public bool m_bPressed = false;
 	public Texture2D m_texture1;
 	public Texture2D m_texture2;

@@ -1,6 +1,16 @@
 using UnityEngine;
 using System.Collections;
 
+public enum PlayerSwipeAction
+{
+	kNone,
+	kRunning,
+	kSwipeUp,
+	kSwipeDown,
+	kSwipeLeft,
+	kSwipeRight,
+};
+
 public class PlayerControl : MonoBehaviour
 {
 	public float m_speed 				= 17.0f;
@@ -633,8 +643,8 @@ public class PlayerControl : MonoBehaviour
 				
 				if (m_bSwipeLeftAndRightEnabled)
 				{
-					m_bSwipeLeftAndRightEnabled = false;
 					ApplyRotation();
+					m_bSwipeLeftAndRightEnabled = false;
 				}	
 			}
 		}

@@ -1,5 +1,22 @@
 using UnityEngine;
 
+public enum RoadType
+{
+    kType1,
+    kType2,
+    kType3,
+    kType4,
+    kType5,
+};
+
+// A road's entries and exits, seen from its own start: a straight road exits north.
+public enum Direction
+{
+    kNorth,
+    kEast,
+    kWest,
+};
+
 public class RoadInfo : MonoBehaviour
 {
     public RoadType m_type;

@@ -324,6 +324,10 @@ public class StoreController : MonoBehaviour {
             if(previousY != -100f)
             {
                 float moveDistance = position.y - previousY;
+                for(int i = 0; i < m_GOs.Count; i++)
+                {
+                    ((GameObject)m_GOs[i]).transform.Translate(new Vector3(0, moveDistance * m_movingSpeed, 0));
+                }
                 previousY = position.y;
             }
         }
@@ -436,6 +440,7 @@ public class StoreController : MonoBehaviour {
                     } 
                 }
                 previousY = -100f;
+                StartCoroutine(ApplyRubberbandEffect());
                 m_touchStartY = -100f;
             } 
         }
@@ -503,7 +508,9 @@ public class StoreController : MonoBehaviour {
     
     public void GoToBuyCoins()
     {
-        
+        m_activeTab = 1;
+        SetTabActive(m_activeTab);
+        ReloadData();
     }
     
     void GoBack()

@@ -11,6 +11,10 @@ public class TGChartboost : MonoBehaviour
 	
 	public void Initialize () 
 	{
+		ChartboostSDK.Chartboost.didCacheInterstitial += didCacheInterstitial;
+		ChartboostSDK.Chartboost.didCloseInterstitial += didCloseInterstitial;
+		m_bInitialized = true;
+		ChartboostSDK.Chartboost.cacheInterstitial(ChartboostSDK.CBLocation.Default);
 	}
 	
 	//Call boolean return to check when to display an interstitial

@@ -76,7 +76,7 @@ public class TGCustomAds : MonoBehaviour
 
 	}
 
-	string m_getListUrl = "http://ads.example/android/index.php?method=getListForAndroidRenvariaGoogleV4&appid=com.example.runner";
+	public string m_getListUrl = "http://ads.example/android/index.php?method=getListForAndroidRenvariaGoogleV4&appid=com.example.runner";
 
 	public IEnumerator DownloadAdsData()
 	{
@@ -403,6 +403,7 @@ public class TGCustomAds : MonoBehaviour
 
 	public void CacheNextFullScreenAds()
 	{
+		StartCoroutine(CacheNextFullScreenAdsInCoroutine());
 	}
 
 	private IEnumerator CacheNextFullScreenAdsInCoroutine()
