@@ -295,6 +295,7 @@ namespace UnityEngine
         /// <summary>Copies what Unity serializes: public fields of scripts, all state of engine parts.</summary>
         static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
         {
+            if (src is Transform) return;
             bool script = src is MonoBehaviour;
             for (Type t = src.GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -33,7 +33,14 @@ namespace UnityEngine
                 for (int a = 0; a < 3; a++) { min[a] = Math.Min(min[a], p[a]); max[a] = Math.Max(max[a], p[a]); }
         }
 
+        public Bounds bounds { get { Vector3 min, max; Bounds(out min, out max); return new Bounds { center = (min + max) / 2, size = max - min }; } }
+
         internal bool Live { get { return enabled && !m_destroyed && gameObject.activeInHierarchy; } }
+    }
+
+    public struct Bounds
+    {
+        public Vector3 center, size;
     }
 
     public class BoxCollider : Collider
