@@ -4,7 +4,6 @@
  */
 using System;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 
 public static class Host
@@ -20,11 +19,9 @@ public static class Host
         Engine.LoadLevelNow("Menu");
     }
 
-    /// <summary>One frame; a short sleep lets downloads in the background go on as frames pass.</summary>
     public static void Frame()
     {
         Engine.Step(kFrame);
-        Thread.Sleep(1);
     }
 
     public static void Wait(float seconds)

@@ -58,7 +58,19 @@ namespace UnityEngine
             });
         }
 
-        public bool isDone { get { return m_task.IsCompleted; } }
+        bool m_polled;
+
+        /// <summary>The first poll waits up to 2 s for the answer, so a download from this machine is done
+        /// by the next frame as on a device; later polls wait 1 ms.</summary>
+        public bool isDone
+        {
+            get
+            {
+                try { m_task.Wait(m_polled ? 1 : 2000); } catch (AggregateException) { }
+                m_polled = true;
+                return m_task.IsCompleted;
+            }
+        }
         public string error
         {
             get { return m_task.IsFaulted ? m_task.Exception.GetBaseException().Message : null; }
