@@ -36,7 +36,7 @@ public static class Host
         {
             Vector3 p = Camera.main.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
             RaycastHit hit;
-            if (p.z <= 0 || !Physics.Raycast(Camera.main.ScreenPointToRay(p), out hit, 1000) || hit.transform.gameObject != go)
+            if (p.z <= 0 || p.x < 0 || p.x > Screen.width || p.y < 0 || p.y > Screen.height || !Physics.Raycast(Camera.main.ScreenPointToRay(p), out hit, 1000) || hit.transform.gameObject != go)
                 continue;
             Input.SetMouseButton(true, p);
             Frame();

@@ -137,7 +137,7 @@ public static class Scenes
         ads.m_getListUrl = AdsListUrl;
         adsGO.AddComponent<TGChartboost>();
         adsGO.AddComponent<TGVungleAds>();
-        GameObject fullScreen = Obj("FullScreenAd", adsGO.transform, 0, 1, -1.5f);
+        GameObject fullScreen = Obj("FullScreenAd", adsGO.transform, 0, 1, -6.5f);
         FullScreenAdController fullScreenController = fullScreen.AddComponent<FullScreenAdController>();
         fullScreenController.m_imageGO = Button("FullScreenAdImageButton", fullScreen.transform, 0, 0, 0, 0.8f, 0.5f);
         Button("CloseButton", fullScreen.transform, 0.35f, 0.2f, -0.05f, 0.1f, 0.1f);
@@ -163,7 +163,7 @@ public static class Scenes
     static GameObject Road(RoadType type, int n)
     {
         bool straight = type == RoadType.kType1 || type == RoadType.kType5;
-        float length = straight ? 10 : 4;
+        float length = straight ? 20 : 4;
         GameObject road = Obj("Road" + (int)type + "_" + n, null, 0, -100, 0, "Road");
         RoadInfo info = road.AddComponent<RoadInfo>();
         info.m_type = type;
@@ -186,10 +186,10 @@ public static class Scenes
             var shadows = new List<GameObject>();
             for (int i = 0; i < 5; i++)
             {
-                GameObject coin = Obj("GoldCoin", road.transform, 0, 0.3f, -4 + 2 * i, "GoldCoin");
+                GameObject coin = Obj("GoldCoin", road.transform, 0, 0.3f, -8 + 4 * i, "GoldCoin");
                 Shown(coin);
                 Box(coin, 0.3f, 0.3f, 0.3f, true);
-                GameObject shadow = Obj("GoldCoinShadow", road.transform, 0, 0.01f, -4 + 2 * i);
+                GameObject shadow = Obj("GoldCoinShadow", road.transform, 0, 0.01f, -8 + 4 * i);
                 Shown(shadow);
                 coin.AddComponent<GoldCoin>().m_shadow = shadow;
                 coins.Add(coin);
@@ -197,9 +197,9 @@ public static class Scenes
             }
             info.m_goldCoins = coins.ToArray();
             info.m_goldCoinShadows = info.m_goldCoinPositions = shadows.ToArray();
-            info.m_hurdlePositions = new[] { Obj("HurdlePosition1", road.transform, 0, 0, -2), Obj("HurdlePosition2", road.transform, 0, 0, 3) };
+            info.m_hurdlePositions = new[] { Obj("HurdlePosition", road.transform, 0, 0, 0) };
             info.m_lampPositions = new[] { Obj("LampPosition", road.transform, -2.3f, 0, 0) };
-            info.m_powerPositioner = Obj("PowerPosition", road.transform, 0, 0, 1);
+            info.m_powerPositioner = Obj("PowerPosition", road.transform, 0, 0, 5);
             Area("FallOverArea2", road.transform, -2.5f, 0.5f, 0, 1, 1, length);
             Area("FallOverArea2", road.transform, 2.5f, 0.5f, 0, 1, 1, length);
         }
@@ -276,8 +276,8 @@ public static class Scenes
             powers.Add(Power(PowerType.kPowerType4, "ScoreMultiplierPower"));
         }
 
-        GameObject follower = Obj("Follower", null, 0, 0.3f, -3);
-        Camera cam = Obj("Main Camera", null, 0, 1.8f, -6, "MainCamera").AddComponent<Camera>();
+        GameObject follower = Obj("Follower", null, 0, 0.3f, -8);
+        Camera cam = Obj("Main Camera", null, 0, 1.8f, -11, "MainCamera").AddComponent<Camera>();
         SmoothFollow follow = cam.gameObject.AddComponent<SmoothFollow>();
         follow.target = follower.transform;
         follow.distance = 3;
@@ -294,7 +294,7 @@ public static class Scenes
         PowerBar[] bars = Enumerable.Range(1, 4).Select(i => Bar(i, scoreBoard.transform)).ToArray();
         TextMesh loadingText = Text("LoadingText", ui, 0, 0, 0.4f);
 
-        GameObject playerGO = Obj("Player", null, 0, 0.01f, -3, "Player");
+        GameObject playerGO = Obj("Player", null, 0, 0.01f, -8, "Player");
         CharacterController controller = playerGO.AddComponent<CharacterController>();
         controller.center = new Vector3(0, 0.3f, 0);
         controller.height = 0.6f;
@@ -314,7 +314,7 @@ public static class Scenes
         Box(player.m_magneticPowerTrigger, 3, 1.2f, 6, true).center = new Vector3(0, 0.6f, 2);
         player.m_magneticPowerTrigger.AddComponent<MagneticPowerTrigger>().m_playerControl = player;
         player.m_skybox = Obj("Skybox", null, 0, 0, 0);
-        player.m_shadow = Obj("Shadow", null, 0, 0.01f, -3);
+        player.m_shadow = Obj("Shadow", null, 0, 0.01f, -8);
         Shown(player.m_shadow);
         player.m_follower = follower;
         player.m_scoreTextMesh = scoreText;
