@@ -22,7 +22,7 @@ public sealed class Game : IDisposable
     public readonly string Dir = Path.Combine(Path.GetTempPath(), "runner-test-" + Guid.NewGuid().ToString("N"));
     public AdsServer Ads;
 
-    public Game(bool ads = false, Action beforeStart = null)
+    public Game(bool ads = false, Action<Game> beforeStart = null)
     {
         if (ads) Ads = new AdsServer();
         Launch(beforeStart);
@@ -56,12 +56,12 @@ public sealed class Game : IDisposable
     }
 
     /// <summary>Starts the game as a new launch: every static reset, the saved settings kept.</summary>
-    public void Launch(Action beforeStart = null)
+    public void Launch(Action<Game> beforeStart = null)
     {
         ResetStatics();
         Engine.echo = false;
         Application.persistentDataPath = Dir;
-        if (beforeStart != null) beforeStart();
+        if (beforeStart != null) beforeStart(this);
         Host.Start(Dir, Ads != null ? Ads.Url + "list.json" : "http://127.0.0.1:9/list.json");
         Host.Frame();
     }
