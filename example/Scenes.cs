@@ -188,7 +188,7 @@ public static class Scenes
             {
                 GameObject coin = Obj("GoldCoin", road.transform, 0, 0.3f, -8 + 4 * i, "GoldCoin");
                 Shown(coin);
-                Box(coin, 0.3f, 0.3f, 0.3f, true);
+                Box(coin, 1, 0.3f, 0.3f, true);
                 GameObject shadow = Obj("GoldCoinShadow", road.transform, 0, 0.01f, -8 + 4 * i);
                 Shown(shadow);
                 coin.AddComponent<GoldCoin>().m_shadow = shadow;

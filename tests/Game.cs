@@ -127,7 +127,7 @@ public sealed class Game : IDisposable
                 bool onPath = Mathf.Abs(side) < 2.2f;
                 if ((g.tag == "ObstacleLeg" || g.tag == "Barricade1" || g.tag == "Bicycle") && onPath && ahead > 0 && ahead < 4f) action = "up";
                 else if (g.tag == "ObstacleHead" && onPath && ahead > 0 && ahead < 4f) action = "down";
-                else if ((g.tag == "TurnArea" || g.tag == "TShapeTurnArea") && Mathf.Abs(ahead) < 1f && Mathf.Abs(side) < 2)
+                else if ((g.tag == "TurnArea" || g.tag == "TShapeTurnArea") && ahead > 0.5f && ahead < 1.2f && Mathf.Abs(side) < 2)
                 {
                     RoadInfo road = g.transform.parent.GetComponent<RoadInfo>();
                     if (Mathf.Abs(Vector3.Dot(road.transform.forward, p.forward)) > 0.9f)
