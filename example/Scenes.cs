@@ -407,19 +407,20 @@ public static class Scenes
         OrthoCamera();
         GameObject go = Obj("LeaderboardController", null, 0, 0, 0, "LeaderboardController");
         LeaderboardController board = go.AddComponent<LeaderboardController>();
-        board.m_names = Enumerable.Range(0, 10).Select(i => Text("Name" + i, null, -4, 3.5f - 0.7f * i, 0)).ToArray();
-        board.m_scores = Enumerable.Range(0, 10).Select(i => Text("Score" + i, null, 0, 3.5f - 0.7f * i, 0)).ToArray();
+        board.m_names = Enumerable.Range(0, 10).Select(i => Text("Name" + i, null, -4, 4 - 0.6f * i, 0)).ToArray();
+        board.m_scores = Enumerable.Range(0, 10).Select(i => Text("Score" + i, null, 0, 4 - 0.6f * i, 0)).ToArray();
         board.m_buttonAudioClip = Clip("ButtonClick");
         board.m_gameOverSoundAudioClip = Clip("GameOver");
         board.m_completedThumbnail = Tex("AchievementComplete");
         board.m_incompletedThumbnail = Tex("AchievementIncomplete");
         board.m_achievementsTile = AchievementTile("AchievementTile", null, 5, 0, 0);
         board.m_achievementsTile.AddComponent<Animation>();
-        Button("ReplayButton", null, -6, -4, 0);
-        Button("MenuButton", null, -3, -4, 0);
-        Button("AchievementsButton", null, 0, -4, 0);
-        Button("StoreButton", null, 3, -4, 0);
-        Button("GlobalScoreButton", null, 6, -4, 0);
+        Button("AchievementsButton", null, -4, -2.6f, 0);
+        Button("StoreButton", null, 0, -2.6f, 0);
+        Button("GlobalScoreButton", null, 4, -2.6f, 0);
+        // Without a replay, the script centres the menu button and moves the replay button off screen.
+        Button("ReplayButton", null, -2, -3.9f, 0);
+        Button("MenuButton", null, 2, -3.9f, 0);
         board.m_ratingScreenPrefab = Engine.Prefab(() =>
         {
             GameObject rating = Obj("RatingScreen", null, 0, 0, -2);

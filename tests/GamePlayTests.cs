@@ -201,4 +201,28 @@ public class GamePlayTests
             Assert.Equal("Menu", Game.Scene);
         }
     }
+
+    [Theory]
+    [InlineData("MagnetPower", "MagnetPowerThumbnail")]
+    [InlineData("FlyingPower", "FlyingPowerThumbnail")]
+    [InlineData("FastInvisiblePower", "FastRunPowerThumbnail")]
+    [InlineData("ScoreMultiplierPower", "2XScoringPowerThumbnail")]
+    public void PowerTakenShowsItsDrainingBar(string tag, string thumbnail)
+    {
+        using (var game = new Game())
+        {
+            PlayerControl player = Game.StartRun();
+            GameObject power = Engine.All().First(g => g.tag == tag && !g.activeSelf);
+            power.transform.position = player.transform.position + new Vector3(0, 0.6f, 2);
+            power.SetActive(true);
+            Host.Wait(0.3f);
+            Assert.False(power.activeSelf);
+            Assert.Equal(1, Game.Logged("Sound: PowerPickup"));
+            PowerBar bar = Engine.All().Select(g => g.GetComponent<PowerBar>()).Single(b => b != null && b.gameObject.activeInHierarchy);
+            Assert.Equal(thumbnail, bar.m_thumnail.renderer.material.mainTexture.name);
+            float fill = bar.m_fill.transform.localScale.x;
+            Host.Wait(0.5f);
+            Assert.True(bar.m_fill.transform.localScale.x < fill);
+        }
+    }
 }
