@@ -392,7 +392,8 @@ public class StoreController : MonoBehaviour {
                                 }
                                 else
                                 {
-                                    Instantiate(m_notEnoughCoinsScreenPrefab, m_notEnoughCoinsScreenPrefab.transform.position, m_notEnoughCoinsScreenPrefab.transform.rotation);
+                                    // Held as the dialog, so the store leaves Escape to the screen until it closes.
+                                    m_waitingDialog = (GameObject)Instantiate(m_notEnoughCoinsScreenPrefab, m_notEnoughCoinsScreenPrefab.transform.position, m_notEnoughCoinsScreenPrefab.transform.rotation);
                                 }
                             }
                         }
