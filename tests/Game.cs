@@ -120,6 +120,7 @@ public sealed class Game : IDisposable
         {
             Transform p = player.transform;
             string action = null;
+            if (player.m_jet.activeSelf) { Host.Frame(); continue; }
             foreach (GameObject g in Engine.All().Where(g => g.activeInHierarchy && g.GetComponent<Collider>() != null))
             {
                 Vector3 to = g.GetComponent<Collider>().bounds.center - p.position;
