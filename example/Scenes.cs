@@ -90,6 +90,19 @@ public static class Scenes
         return bg;
     }
 
+    /// <summary>A full-screen prefab with its script, a background that takes the taps, and a message.</summary>
+    static GameObject Overlay<T>(string name, string message) where T : MonoBehaviour
+    {
+        return Engine.Prefab(() =>
+        {
+            GameObject overlay = Obj(name, null, 0, 0, -3);
+            overlay.AddComponent<T>();
+            Background(overlay.transform, 0);
+            Text("Message", overlay.transform, 0, 0, -0.1f, message);
+            return overlay;
+        });
+    }
+
     // ---- Menu ----
     static void Menu()
     {
@@ -111,14 +124,7 @@ public static class Scenes
             Button("CloseButton", help.transform, 6.5f, 3.5f, -0.1f, 1, 1);
             return help;
         });
-        menu.m_loadingScreenPrefab = Engine.Prefab(() =>
-        {
-            GameObject loading = Obj("LoadingScreen", null, 0, 0, -3);
-            loading.AddComponent<LoadingScreenController>();
-            Background(loading.transform, 0);
-            Text("LoadingText", loading.transform, 0, 0, -0.1f, "Loading...");
-            return loading;
-        });
+        menu.m_loadingScreenPrefab = Overlay<LoadingScreenController>("LoadingScreen", "Loading...");
 
         GameObject bar = Obj("AdsBar", null, 0, -3.5f, 0, "TGAdsBar");
         TGAdsBarController barController = bar.AddComponent<TGAdsBarController>();
@@ -505,22 +511,8 @@ public static class Scenes
         store.m_coinsPurchaseTab = Tab("TabCoinsPurchase", -2);
         store.m_upgradesTab = Tab("TabUpgrades", 2);
         Button("BackButton", null, -7, 4.2f, -2, 1, 0.8f);
-        store.m_notEnoughCoinsScreenPrefab = Engine.Prefab(() =>
-        {
-            GameObject screen = Obj("NotEnoughCoinsScreen", null, 0, 0, -3);
-            screen.AddComponent<NotEnoughCoinsScreenController>();
-            Background(screen.transform, 0);
-            Text("Message", screen.transform, 0, 0, -0.1f, "Not enough coins");
-            return screen;
-        });
-        store.m_waitingDialogPrefab = Engine.Prefab(() =>
-        {
-            GameObject wait = Obj("WaitDialog", null, 0, 0, -3);
-            wait.AddComponent<InAppCommunicationWait>();
-            Background(wait.transform, 0);
-            Text("Message", wait.transform, 0, 0, -0.1f, "Please wait");
-            return wait;
-        });
+        store.m_notEnoughCoinsScreenPrefab = Overlay<NotEnoughCoinsScreenController>("NotEnoughCoinsScreen", "Not enough coins");
+        store.m_waitingDialogPrefab = Overlay<InAppCommunicationWait>("WaitDialog", "Please wait");
     }
 
     // ---- Achievements ----

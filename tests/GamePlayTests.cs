@@ -160,15 +160,18 @@ public class GamePlayTests
         using (var game = new Game())
         {
             PlayerControl player = Game.StartRun();
+            GameController controller = Game.Find<GameController>();
+            Game.Autopilot(player, 30, () => controller.GetGoldCoinsCollected() > 0);
             Game.Until(() => player.GetComponent<Animator>().GetInteger("RunningState") >= 5, 10);
-            Assert.Equal("GamePlay", Game.Scene);
+            int coins = controller.GetGoldCoinsCollected();
             Host.Wait(1.9f);
             Assert.Equal("GamePlay", Game.Scene);
             Game.Until(() => Game.Scene == "Leaderboard", 0.5f);
             Host.Frame();
             Assert.True(PlayerPrefs.GetInt("TGHighScore0Score") > 0);
             Assert.Equal(1, PlayerPrefs.GetInt("ShowReplay"));
-            Assert.Equal(1, Game.Logged("Sound: HitWall"));
+            Assert.Equal(200m + coins, Unibiller.GetCurrencyBalance("gold"));
+            Assert.True(coins > 0);
         }
     }
 
