@@ -203,7 +203,6 @@ namespace UnityEngine
             Resume(c);
             return c;
         }
-        internal static void StopCoroutines(MonoBehaviour b) { s_coroutines.Where(c => c.m_owner == (object)b).ToList().ForEach(c => c.m_done = true); }
 
         static void Resume(Coroutine c)
         {
@@ -330,7 +329,6 @@ namespace UnityEngine
     {
         public static void Log(object message) { Engine.Log("Debug: " + message); }
         public static void LogError(object message) { Engine.Log("Error: " + message); }
-        public static void LogWarning(object message) { Engine.Log("Warning: " + message); }
     }
 
     public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, WP8Player, WindowsPhone8 = WP8Player, MetroPlayerARM }
@@ -377,7 +375,6 @@ namespace UnityEngine
 
         public static int touchCount { get { return 0; } }
         public static Touch GetTouch(int index) { return new Touch(); }
-        public static bool GetMouseButton(int button) { return button == 0 && s_button; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
         public static bool GetKeyDown(KeyCode key) { return s_keys.Contains(key); }

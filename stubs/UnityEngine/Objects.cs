@@ -80,7 +80,6 @@ namespace UnityEngine
             foreach (Component c in m_components) { T t = c as T; if (t != null && !c.m_destroyed) return t; }
             return null;
         }
-        public Component GetComponent(Type type) { return m_components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_destroyed); }
         public Component GetComponent(string type) { return m_components.FirstOrDefault(c => c.GetType().Name == type && !c.m_destroyed); }
         public T[] GetComponentsInChildren<T>() where T : class
         {
@@ -103,7 +102,6 @@ namespace UnityEngine
         public Animation animation { get { return GetComponent<Animation>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name); }
         public static GameObject FindGameObjectWithTag(string tag) { return Engine.Live().FirstOrDefault(g => g.tag == tag); }
@@ -126,7 +124,6 @@ namespace UnityEngine
         public Animation animation { get { return m_gameObject.animation; } }
         public Collider collider { get { return m_gameObject.collider; } }
         public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
-        public Camera camera { get { return m_gameObject.camera; } }
     }
 
     public class Behaviour : Component
@@ -149,7 +146,6 @@ namespace UnityEngine
             var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
             return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null));
         }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
     }
 
@@ -168,7 +164,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_parent;
         internal List<Transform> m_children = new List<Transform>();
@@ -189,10 +185,6 @@ namespace UnityEngine
             }
         }
         public Transform root { get { return m_parent == null ? this : m_parent.root; } }
-        public int childCount { get { return m_children.Count; } }
-        public Transform GetChild(int i) { return m_children[i]; }
-        public Transform Find(string n) { return m_children.FirstOrDefault(c => c.name == n); }
-        public IEnumerator GetEnumerator() { return m_children.ToList().GetEnumerator(); }
 
         public Vector3 position
         {
@@ -205,17 +197,14 @@ namespace UnityEngine
             set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
 
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void Translate(Vector3 t) { position += TransformDirection(t); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 r = localRotation * Vector3.Scale(localScale, p) + localPosition;

@@ -52,7 +52,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public bool useGravity = true, isKinematic;
+        public bool useGravity = true;
+
         public readonly List<Vector3> forces = new List<Vector3>();
         public void AddForce(Vector3 force) { forces.Add(force); }
     }
