@@ -85,11 +85,17 @@ public sealed class Game : IDisposable
         Assert.True(condition(), "condition not reached in " + seconds + " s; log:\n" + string.Join("\n", Engine.log.Skip(Math.Max(0, Engine.log.Count - 15))));
     }
 
+    /// <summary>Frames until GamePlay has loaded (its loading text hidden).</summary>
+    public static void UntilGamePlayLoaded()
+    {
+        Until(() => Scene == "GamePlay" && !Find<GameController>().m_loadingTM.gameObject.activeSelf);
+    }
+
     /// <summary>From the Menu into GamePlay's in-game menu, loaded.</summary>
     public static void ToGamePlay()
     {
         Host.Tap("PlayButton");
-        Until(() => Scene == "GamePlay" && !Obj("GameController").GetComponent<GameController>().m_loadingTM.gameObject.activeSelf);
+        UntilGamePlayLoaded();
     }
 
     /// <summary>From the Menu into a running run.</summary>

@@ -22,7 +22,7 @@ public class GamePlayTests
             Assert.Equal(12f, Game.Field(controller, "m_durationToEnableRandomPower"));
             Assert.Equal(200m, Unibiller.GetCurrencyBalance("gold"));
             Application.LoadLevel("GamePlay");
-            Game.Until(() => !Game.Find<GameController>().m_loadingTM.gameObject.activeSelf);
+            Game.UntilGamePlayLoaded();
             Assert.Equal(200m, Unibiller.GetCurrencyBalance("gold"));
             Assert.Equal(1, Game.Logged("MPServices: sign in"));
         }
@@ -37,11 +37,11 @@ public class GamePlayTests
             Host.Tap("StoreButton");
             Assert.Equal("Store", Game.Scene);
             Host.Tap("BackButton");
-            Game.Until(() => Game.Scene == "GamePlay" && !Game.Find<GameController>().m_loadingTM.gameObject.activeSelf);
+            Game.UntilGamePlayLoaded();
             Host.Tap("AchievementsButton");
             Assert.Equal("Achievements", Game.Scene);
             Host.Key(KeyCode.Escape);
-            Game.Until(() => Game.Scene == "GamePlay" && !Game.Find<GameController>().m_loadingTM.gameObject.activeSelf);
+            Game.UntilGamePlayLoaded();
             Host.Tap("PlayButton");
             PlayerControl player = Game.Find<PlayerControl>();
             Host.Wait(0.9f);

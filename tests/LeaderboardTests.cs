@@ -71,7 +71,7 @@ public class LeaderboardTests
             Host.Tap("GlobalScoreButton");
             Assert.Equal(1, Game.Logged("MPServices: show leaderboard 0"));
             Host.Tap("MenuButton");
-            Game.Until(() => Game.Scene == "GamePlay" && !Game.Find<GameController>().m_loadingTM.gameObject.activeSelf);
+            Game.UntilGamePlayLoaded();
             Assert.NotNull(Game.Obj("PlayButton"));
             Host.Tap("StatsButton");
             Host.Frame();
@@ -80,7 +80,7 @@ public class LeaderboardTests
             Application.LoadLevel("Leaderboard");
             Host.Frame();
             Host.Tap("ReplayButton");
-            Game.Until(() => Game.Scene == "GamePlay" && !Game.Find<GameController>().m_loadingTM.gameObject.activeSelf);
+            Game.UntilGamePlayLoaded();
             Assert.Null(Game.Obj("PlayButton"));
             Game.Until(() => Game.Find<PlayerControl>().m_bReady, 1.1f);
         }

@@ -192,7 +192,7 @@ namespace UnityEngine
         // ---- Invoke and coroutines ----
         internal static void Invoke(MonoBehaviour b, string name, float t)
         {
-            s_invokes.Add(new KeyValuePair<float, Action>(Time.time + t, () => { if (!b.m_destroyed && b) Call(b, name); }));
+            s_invokes.Add(new KeyValuePair<float, Action>(Time.time + t, () => { if (b) Call(b, name); }));
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
