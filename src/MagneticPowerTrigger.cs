@@ -6,6 +6,7 @@ public class MagneticPowerTrigger : MonoBehaviour
 	public PlayerControl m_playerControl;
 	private bool m_bMakeObstaclesTrigger = false;
 	private List<GameObject> m_obstacles = new List<GameObject>();
+	private Dictionary<GameObject, bool> m_obstaclesWereTriggers = new Dictionary<GameObject, bool>();
 	
 	// Use this for initialization
 	void Start () 
@@ -21,6 +22,8 @@ public class MagneticPowerTrigger : MonoBehaviour
 		}
 		else if (other.tag == "ObstacleHead" || other.tag == "ObstacleLeg")
 		{
+			if (!m_obstaclesWereTriggers.ContainsKey(other.gameObject))
+				m_obstaclesWereTriggers[other.gameObject] = other.isTrigger;
 			if ( m_bMakeObstaclesTrigger )			
 				other.gameObject.collider.isTrigger = true;
 
@@ -33,7 +36,7 @@ public class MagneticPowerTrigger : MonoBehaviour
 		if (other.tag == "ObstacleHead" || other.tag == "ObstacleLeg")
 		{
 			m_obstacles.Remove(other.gameObject);
-			other.gameObject.collider.isTrigger = false;
+			other.gameObject.collider.isTrigger = m_obstaclesWereTriggers[other.gameObject];
 		}
 	}
 
@@ -42,7 +45,7 @@ public class MagneticPowerTrigger : MonoBehaviour
 		m_bMakeObstaclesTrigger = bSet;
 		for (int i = 0; i < m_obstacles.Count; i++)
 		{
-			m_obstacles[i].collider.isTrigger = bSet;
+			m_obstacles[i].collider.isTrigger = bSet || m_obstaclesWereTriggers[m_obstacles[i]];
 		}
 	}
 }

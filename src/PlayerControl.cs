@@ -742,7 +742,7 @@ public class PlayerControl : MonoBehaviour
 		}
 		else if (other.tag == "GoldCoin")
 		{
-			bool bAlreadyAdded = false;
+			bool bAlreadyAdded = m_goldCoinsMoveAway.Contains(other.gameObject);
 
 			if (m_goldCoinsToAttract.Count > 0)
 			{
@@ -1042,7 +1042,7 @@ public class PlayerControl : MonoBehaviour
 	
 	public void AttractGoldCoin(GameObject goldCoin)
 	{
-		if (m_bEnableMagneticPower)
+		if (m_bEnableMagneticPower && !m_goldCoinsMoveAway.Contains(goldCoin))
 		{
 			m_gameController.AddGoldCoin(m_nCoinValue);
 			PlayGoldCoinSound();

@@ -74,6 +74,40 @@ public class RulesTests
     }
 
     [Fact]
+    public void MagnetCountsACoinOnceWhenThePlayerRunsIntoIt()
+    {
+        using (var game = new Game())
+        {
+            PlayerControl player = Game.StartRun();
+            Take(player, "MagnetPower");
+            Game.Autopilot(player, 2, () => player.transform.position.z > 6);
+            GameController controller = Game.Find<GameController>();
+            int coins = controller.GetGoldCoinsCollected();
+            Road(2).GetComponent<RoadInfo>().EnableGoldCoins(true, 0);
+            Game.Autopilot(player, 5, () => player.transform.position.z > Road(2).transform.position.z + 10);
+            Assert.Equal(coins + 5, controller.GetGoldCoinsCollected());
+        }
+    }
+
+    [Fact]
+    public void HighHurdleStaysPassableBySlidingWhenItComesBack()
+    {
+        using (var game = new Game())
+        {
+            PlayerControl player = Game.StartRun();
+            GameObject hurdle = Engine.All().First(g => g.tag == "ObstacleHead" && !g.activeSelf);
+            hurdle.SetActive(true);
+            for (int pass = 0; pass < 2; pass++)
+            {
+                hurdle.transform.position = player.transform.position + new Vector3(0, 0.9f, 6);
+                Game.Autopilot(player, 2, () => player.transform.position.z > hurdle.transform.position.z + 4);
+            }
+            Assert.Equal(0, Game.Logged("Sound: HitWall"));
+            Assert.True(player.transform.position.z > hurdle.transform.position.z + 4);
+        }
+    }
+
+    [Fact]
     public void FlyingPassesObstaclesTurnsByItselfAndEndsOnSwipeDown()
     {
         using (var game = new Game())
