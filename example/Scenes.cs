@@ -143,10 +143,15 @@ public static class Scenes
         ads.m_getListUrl = AdsListUrl;
         adsGO.AddComponent<TGChartboost>();
         adsGO.AddComponent<TGVungleAds>();
-        GameObject fullScreen = Obj("FullScreenAd", adsGO.transform, 0, 1, -6.5f);
+        // The ad shows over GamePlay before a run, and TGCustomAds moves it only to the camera's x: it faces
+        // GamePlay's camera (at (0, 1.8, -11), looking at the player) just nearer than the in-game menu and fills its view.
+        Vector3 view = new Vector3(0, -1.5f, 3).normalized;
+        GameObject fullScreen = Obj("FullScreenAd", adsGO.transform, 0, 0, 0);
         FullScreenAdController fullScreenController = fullScreen.AddComponent<FullScreenAdController>();
         fullScreenController.m_imageGO = Button("FullScreenAdImageButton", fullScreen.transform, 0, 0, 0, 0.8f, 0.5f);
-        Button("CloseButton", fullScreen.transform, 0.35f, 0.2f, -0.05f, 0.1f, 0.1f);
+        Button("CloseButton", fullScreen.transform, 0.25f, 0.15f, -0.02f, 0.05f, 0.05f);
+        fullScreen.transform.position = new Vector3(0, 1.8f, -11) + view * 0.36f;
+        fullScreen.transform.rotation = Quaternion.LookRotation(view);
         ads.m_fullScreenAdsController = fullScreenController;
         menu.m_fullScreenAdsController = fullScreenController;
 

@@ -88,7 +88,7 @@ public class AdsTests
     }
 
     [Fact]
-    public void CachedFullScreenAdShowsOnceBeforeTheFirstRun()
+    public void CachedFullScreenAdShowsOnceBeforeTheFirstRunAndTakesEveryTap()
     {
         using (var game = new Game(ads: true, beforeStart: g => g.Ads.FullScreenImage.Reset()))
         {
@@ -100,8 +100,14 @@ public class AdsTests
             FullScreenAdController screen = Game.Find<FullScreenAdController>();
             Game.Until(() => screen.m_bAdsDisplaying);
             Assert.False(Game.Find<PlayerControl>().m_bReady);
-            Host.Tap("CloseButton");
+            Vector3 stats = Camera.main.WorldToScreenPoint(Game.Obj("StatsButton").GetComponent<Collider>().bounds.center);
+            Input.SetMouseButton(true, stats);
+            Host.Frame();
+            Input.SetMouseButton(false, stats);
+            Host.Frame();
             Assert.False(screen.m_bAdsDisplaying);
+            Assert.Equal("market://details?id=com.example.app7", Application.openedURLs.Last());
+            Assert.Equal("GamePlay", Game.Scene);
             Game.Until(() => ads.m_fullScreenAdsReady);
             Host.Wait(0.5f);
             Assert.False(screen.m_bAdsDisplaying);
