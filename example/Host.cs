@@ -38,14 +38,20 @@ public static class Host
             RaycastHit hit;
             if (p.z <= 0 || p.x < 0 || p.x > Screen.width || p.y < 0 || p.y > Screen.height || !Physics.Raycast(Camera.main.ScreenPointToRay(p), out hit, 1000) || hit.transform.gameObject != go)
                 continue;
-            Input.SetMouseButton(true, p);
-            Frame();
-            Input.SetMouseButton(false, p);
-            Frame();
+            TapAt(p);
             return true;
         }
         Engine.Log("tap: " + name + " is not on screen");
         return false;
+    }
+
+    /// <summary>Press and release at a screen point, whatever lies there.</summary>
+    public static void TapAt(Vector3 p)
+    {
+        Input.SetMouseButton(true, p);
+        Frame();
+        Input.SetMouseButton(false, p);
+        Frame();
     }
 
     public static void Swipe(string direction)

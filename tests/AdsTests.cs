@@ -100,11 +100,7 @@ public class AdsTests
             FullScreenAdController screen = Game.Find<FullScreenAdController>();
             Game.Until(() => screen.m_bAdsDisplaying);
             Assert.False(Game.Find<PlayerControl>().m_bReady);
-            Vector3 stats = Camera.main.WorldToScreenPoint(Game.Obj("StatsButton").GetComponent<Collider>().bounds.center);
-            Input.SetMouseButton(true, stats);
-            Host.Frame();
-            Input.SetMouseButton(false, stats);
-            Host.Frame();
+            Host.TapAt(Camera.main.WorldToScreenPoint(Game.Obj("StatsButton").GetComponent<Collider>().bounds.center));
             Assert.False(screen.m_bAdsDisplaying);
             Assert.Equal("market://details?id=com.example.app7", Application.openedURLs.Last());
             Assert.Equal("GamePlay", Game.Scene);
