@@ -363,6 +363,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		
 		float textureHeights = 0;
 		for ( int i = 0; i < m_roadsLoaded1.Length; i++) {
+			if ( m_roadsLoaded1[i] == null) continue;
 			Renderer[] renderers = m_roadsLoaded1[i].GetComponentsInChildren<Renderer>();
 			for( int j = 0; j < renderers.Length; j++) {
 				if ( renderers[j].sharedMaterial != null) {
@@ -1215,7 +1216,7 @@ public class GameController : MonoBehaviour, LevelInfo {
     }
 
 	public void OnCustomCustomFullScreenAdsClosedFromTGCustomAds() {
-		m_bPause = false;
+		m_bPause = m_loadPercentage < 100; // InitializeScene unpauses once the loading is done
 		Debug.Log ("OnCustomCustomFullScreenAdsClosedFromTGCustomAds");
 	}
 	#endregion

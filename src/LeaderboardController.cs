@@ -97,7 +97,7 @@ public class LeaderboardController : MonoBehaviour
 	void ShowAds()
 	{
         m_adsShowCount++;
-        if(m_adsShowCount >= m_customAds.GetFullScreenIntervalCount())
+        if(m_customAds != null && m_adsShowCount >= m_customAds.GetFullScreenIntervalCount())
 		{
             m_adsShowCount = 0;
             HZInterstitialAd.show("default");

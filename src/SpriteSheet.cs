@@ -29,8 +29,8 @@ public class SpriteSheet : MonoBehaviour
 	{
 		createOffsetsAndSizes();
 
-		renderer.sharedMaterial.SetTextureOffset("_MainTex", convertedOffset);
-		renderer.sharedMaterial.SetTextureScale ("_MainTex", convertedSize);
+		renderer.material.SetTextureOffset("_MainTex", convertedOffset);
+		renderer.material.SetTextureScale ("_MainTex", convertedSize);
 	}
 
 	private void createOffsetsAndSizes()

@@ -109,6 +109,20 @@ public class AdsTests
             Assert.False(screen.m_bAdsDisplaying);
             Host.Tap("PlayButton");
             Game.Until(() => Game.Find<PlayerControl>().m_bReady);
+
+            // One that finishes caching while GamePlay still loads and is closed at once leaves the loading to finish.
+            game.Ads.FullScreenImage.Reset();
+            game.Launch();
+            Game.Until(() => Game.Find<TGCustomAds>().m_tinyAdsReady);
+            Host.Tap("PlayButton");
+            Game.Until(() => Game.Scene == "GamePlay");
+            game.Ads.FullScreenImage.Set();
+            screen = Game.Find<FullScreenAdController>();
+            Game.Until(() => screen.m_bAdsDisplaying);
+            Assert.True(Game.Find<GameController>().m_loadingTM.gameObject.activeSelf);
+            Host.Key(KeyCode.Escape);
+            Game.UntilGamePlayLoaded();
+            Assert.Empty(Engine.errors);
         }
     }
 

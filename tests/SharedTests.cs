@@ -14,6 +14,15 @@ public class SharedTests
             Assert.Equal(0.25f, title.GetTextureScale("_MainTex").y, 4);
             Assert.Equal(0.75f, title.GetTextureOffset("_MainTex").y, 4);
             Assert.Equal(5.12f, Game.Obj("Title").transform.localScale.x, 4);
+            // A second sprite on the same atlas material shows its own frame and leaves the title's alone.
+            GameObject other = new GameObject("Other");
+            other.AddComponent<Renderer>().sharedMaterial = Game.Obj("Title").GetComponent<SpriteSheet>().material;
+            SpriteSheet sheet = other.AddComponent<SpriteSheet>();
+            sheet.atlasFilePath = "MenuAtlas";
+            sheet.imageFileName = "run2.png";
+            Host.Frame();
+            Assert.Equal(0.125f, other.renderer.sharedMaterial.GetTextureOffset("_MainTex").x, 4);
+            Assert.Equal(0.75f, Game.Obj("Title").renderer.sharedMaterial.GetTextureOffset("_MainTex").y, 4);
             GameObject runner = Game.Obj("RunnerIcon");
             Host.Wait(1.0f);
             Assert.Equal((int)(Time.time * 10) % 4 * 0.125f, runner.renderer.sharedMaterial.GetTextureOffset("_MainTex").x, 4);
