@@ -413,7 +413,8 @@ public class PlayerControl : MonoBehaviour
 			}
 		}
 		
-		m_score += (int)((Time.deltaTime * 100) * m_speedMultiplier * m_scoreMultiplier * m_scoreMultiplierPower);
+		if (m_bGameOver == false)
+			m_score += (int)((Time.deltaTime * 100) * m_speedMultiplier * m_scoreMultiplier * m_scoreMultiplierPower);
 		
 		m_scoreUpdateTimeOut -= Time.deltaTime;
 		if (m_scoreUpdateTimeOut <= 0)
@@ -914,7 +915,7 @@ public class PlayerControl : MonoBehaviour
 	
 	void OnControllerColliderHit(ControllerColliderHit hit)
 	{
-		if (m_bEnableFastRun || m_flyingTimeLeft > 0)
+		if (m_bEnableFastRun || m_flyingTimeLeft > 0 || m_bGameOver)
 			return;
 
 		if (hit.collider.tag == "ObstacleHead")

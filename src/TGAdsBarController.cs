@@ -50,9 +50,10 @@ public class TGAdsBarController : MonoBehaviour
 		
 		for (int i = 0; i < m_buttons.Length; ++i)
 		{
-			m_buttons[i].SetActive(bVisible);
+			m_buttons[i].SetActive(false);
 		}
 		
+		// UpdateAds shows only the buttons it fills.
 		if (m_bVisible)
 		{
 			UpdateAds();

@@ -121,6 +121,10 @@ public class TGCustomAds : MonoBehaviour
 					Debug.Log(elapsedTime + " : " + response + " Length: " + response.Length);
 
 					var search = Json.Deserialize(response) as IDictionary;
+					if(search == null)
+					{
+						yield break;
+					}
 					IList info = search["AdsInfo"] as IList;
 
 					if(info != null && info.Count > 0)
@@ -369,7 +373,7 @@ public class TGCustomAds : MonoBehaviour
 								yield return null;
 							}
 							
-							if (imageWWW.isDone == false)
+							if (imageWWW.isDone == false || string.IsNullOrEmpty(imageWWW.error) == false)
 							{
 							}
 							else
@@ -442,7 +446,7 @@ public class TGCustomAds : MonoBehaviour
 			yield return null;
 		}
 		
-		if (imageWWW.isDone == true)
+		if (imageWWW.isDone == true && string.IsNullOrEmpty(imageWWW.error))
 		{
 			m_appForFullScreenAd.m_fullScreenImageTexture2D = imageWWW.texture;
 			m_fullScreenAdsReady = true;
