@@ -96,7 +96,7 @@ public class AdsTests
             Game.Until(() => ads.m_tinyAdsReady);
             Assert.False(ads.m_fullScreenAdsReady);
             Game.ToGamePlay();
-            game.Ads.FullScreenImage.Set();
+            game.Ads.ReleaseFullScreenImage();
             FullScreenAdController screen = Game.Find<FullScreenAdController>();
             Game.Until(() => screen.m_bAdsDisplaying);
             Assert.False(Game.Find<PlayerControl>().m_bReady);
@@ -116,7 +116,7 @@ public class AdsTests
             Game.Until(() => Game.Find<TGCustomAds>().m_tinyAdsReady);
             Host.Tap("PlayButton");
             Game.Until(() => Game.Scene == "GamePlay");
-            game.Ads.FullScreenImage.Set();
+            game.Ads.ReleaseFullScreenImage();
             screen = Game.Find<FullScreenAdController>();
             Game.Until(() => screen.m_bAdsDisplaying);
             Assert.True(Game.Find<GameController>().m_loadingTM.gameObject.activeSelf);

@@ -154,10 +154,13 @@ public sealed class AdsServer : IDisposable
     readonly HttpListener m_listener = new HttpListener();
     public readonly string Url;
     public readonly ManualResetEventSlim FullScreenImage = new ManualResetEventSlim(true);
+    readonly ManualResetEventSlim m_fullScreenImageSent = new ManualResetEventSlim(false);
     public Func<string, string> EditList = list => list;
 
     public AdsServer()
     {
+        // The listener loop and a held image each keep a pool thread; the other downloads must not wait for more.
+        ThreadPool.SetMinThreads(8, 8);
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -182,7 +185,16 @@ public sealed class AdsServer : IDisposable
         if (name == "fullscreen.png") FullScreenImage.Wait(TimeSpan.FromSeconds(20));
         byte[] body = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "ads", name));
         if (name == "list.json") body = System.Text.Encoding.UTF8.GetBytes(EditList(System.Text.Encoding.UTF8.GetString(body).Replace("http://127.0.0.1:8089/", Url)));
-        try { context.Response.OutputStream.Write(body, 0, body.Length); context.Response.Close(); } catch (Exception) { }
+        try { context.Response.ContentLength64 = body.Length; context.Response.OutputStream.Write(body, 0, body.Length); context.Response.Close(); } catch (Exception) { }
+        if (name == "fullscreen.png") m_fullScreenImageSent.Set();
+    }
+
+    /// <summary>Lets a held full-screen image go and waits until it is sent, so the game's next frames see it arrive.</summary>
+    public void ReleaseFullScreenImage()
+    {
+        m_fullScreenImageSent.Reset();
+        FullScreenImage.Set();
+        m_fullScreenImageSent.Wait(TimeSpan.FromSeconds(20));
     }
 
     public void Dispose()
