@@ -62,7 +62,7 @@ public class AchievementsController : MonoBehaviour {
 
 	void HandleTouchActions()
 	{
-		if (( Application.platform == RuntimePlatform.IPhonePlayer)||( Application.platform == RuntimePlatform.Android)||( Application.platform == RuntimePlatform.WindowsPhone8)){
+		if (( Application.platform == RuntimePlatform.IPhonePlayer)||( Application.platform == RuntimePlatform.Android)||( Application.platform == RuntimePlatform.WP8Player)){
 			if (Input.touchCount > 0){
 
 				// If finger has gone down  (i.e. just touched the screen):

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using MiniJSON1;
+using MiniJSON;
 using System.Security.Cryptography;
 
 // Load JSON file

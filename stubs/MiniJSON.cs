@@ -1,5 +1,5 @@
 /*
- * Stand-in for the two copies of MiniJSON the scripts use (namespaces TGMiniJSON and MiniJSON1):
+ * Stand-in for the two copies of MiniJSON the scripts use (namespaces TGMiniJSON and MiniJSON):
  * Deserialize hands the text to System.Text.Json and gives Dictionary<string, object>,
  * List<object>, string, long for whole numbers, double, bool or null, as MiniJSON does.
  */
@@ -33,7 +33,7 @@ namespace TGMiniJSON
     }
 }
 
-namespace MiniJSON1
+namespace MiniJSON
 {
     public static class Json
     {

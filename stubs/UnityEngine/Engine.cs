@@ -331,7 +331,7 @@ namespace UnityEngine
         public static void LogError(object message) { Engine.Log("Error: " + message); }
     }
 
-    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, WP8Player, WindowsPhone8 = WP8Player, MetroPlayerARM }
+    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, WP8Player, MetroPlayerARM }
 
     public static class Application
     {
