@@ -222,7 +222,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		for ( int i = 0; i < m_roadsLoaded1.Length; i++) {
 			GameObject road = m_roadsLoaded1[i];
 			if ( road != null) {
-				RoadInfo roadInfo = (RoadInfo)road.GetComponent<RoadInfo>();
+				RoadInfo roadInfo = road.GetComponent<RoadInfo>();
 				for ( int j = 0; j < roadInfo.m_goldCoins.Length; j++) {
 					GameObject goldCoin = roadInfo.m_goldCoins[j];
 					goldCoin.SetActive(false);
@@ -239,7 +239,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		// set to false any roads which are alredy instansiated
 		for ( int i = 0; i < m_roadsLoaded2.Length; i++) {
 			GameObject road = m_roadsLoaded2[i];
-			RoadInfo roadInfo = (RoadInfo)road.GetComponent<RoadInfo>();
+			RoadInfo roadInfo = road.GetComponent<RoadInfo>();
 			ArrayList roadsNotTmp = (ArrayList)m_roadsNotInGame[(int)roadInfo.m_type];
 			roadsNotTmp.Add(road);
 			road.SetActive(false);
@@ -251,7 +251,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		// set all hurdles deactive
 		for ( int i = 0; i < m_hurdlesLoaded.Length; i++) {
 			GameObject hurdleGO = m_hurdlesLoaded[i];
-			HurdleInfo hurdleInfo = (HurdleInfo)hurdleGO.GetComponent<HurdleInfo>();
+			HurdleInfo hurdleInfo = hurdleGO.GetComponent<HurdleInfo>();
 			ArrayList hurdlesNotTmp = (ArrayList)m_hurdlesNotInGame[(int)hurdleInfo.m_type];
 			hurdlesNotTmp.Add(hurdleGO);
 			hurdleGO.SetActive(false);
@@ -260,7 +260,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		// set all powers inactive
 		for ( int i = 0; i < m_powersLoaded.Length; i++) {
 			GameObject powerGO = m_powersLoaded[i];
-			PowerInfo powerInfo = (PowerInfo)powerGO.GetComponent<PowerInfo>();
+			PowerInfo powerInfo = powerGO.GetComponent<PowerInfo>();
 			powerInfo.m_rotation = powerGO.transform.rotation;
 			ArrayList powersNotTmp = (ArrayList)m_powersNotInGame[(int)powerInfo.m_type];
 			powersNotTmp.Add(powerGO);
@@ -542,12 +542,12 @@ public class GameController : MonoBehaviour, LevelInfo {
 		
 		Vector3 position = new Vector3( 0, 0, 0);
 		float rotateAngle = 0;
-		RoadInfo roadInfo = (RoadInfo)road.GetComponent<RoadInfo>();
+		RoadInfo roadInfo = road.GetComponent<RoadInfo>();
 		
 		if ( m_roads.Count > 0) {
 		
 			// place the road
-			RoadInfo lastRoadInfo = (RoadInfo)lastRoad.GetComponent<RoadInfo>();
+			RoadInfo lastRoadInfo = lastRoad.GetComponent<RoadInfo>();
 			rotateAngle = lastRoad.transform.eulerAngles.y;
 			
 			// either north or magnetic east
@@ -626,8 +626,8 @@ public class GameController : MonoBehaviour, LevelInfo {
 	
 	private void InitializeOtherAspectsOfRoad( GameObject road, GameObject lastRoad) {
 		
-		RoadInfo roadInfo = (RoadInfo)road.GetComponent<RoadInfo>();
-		RoadInfo lastRoadInfo = (RoadInfo)lastRoad.GetComponent<RoadInfo>();
+		RoadInfo roadInfo = road.GetComponent<RoadInfo>();
+		RoadInfo lastRoadInfo = lastRoad.GetComponent<RoadInfo>();
 		
 		// samle gold coins
 		float goldCoinPosition = m_goldCoinPosition;
@@ -657,7 +657,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 				ArrayList powersNotTmp = (ArrayList)m_powersNotInGame[powerIndex];
 				if ( powersNotTmp.Count > 0) {
 					GameObject power = (GameObject)powersNotTmp[0];
-					PowerInfo powerInfo = (PowerInfo)power.GetComponent<PowerInfo>();
+					PowerInfo powerInfo = power.GetComponent<PowerInfo>();
 					Vector3 poweredPosition = roadInfo.m_powerPositioner.transform.position;
 					poweredPosition.y = 0.6f;
 					power.transform.position = poweredPosition;
@@ -710,7 +710,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 					obs.SetActive(true);
 					obs.transform.rotation = road.transform.rotation;
 					
-					HurdleInfo hurdleInfo = (HurdleInfo)obs.GetComponent<HurdleInfo>();
+					HurdleInfo hurdleInfo = obs.GetComponent<HurdleInfo>();
 					hurdleInfo.m_parentRoad = road;
 					m_hurles.Add( obs);
 					
@@ -735,7 +735,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 						obs.SetActive(true);
 						obs.transform.rotation = road.transform.rotation;
 					
-						HurdleInfo hurdleInfo = (HurdleInfo)obs.GetComponent<HurdleInfo>();
+						HurdleInfo hurdleInfo = obs.GetComponent<HurdleInfo>();
 						hurdleInfo.m_parentRoad = road;
 						m_hurles.Add( obs);
 						
@@ -757,7 +757,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		if ( roadsNotTmp.Count > 0) {
 			GameObject newRoad = (GameObject)roadsNotTmp[0];
 			GameObject lastRoad = (GameObject)m_roads[m_roads.Count-1];
-			RoadInfo lastRoadInfo = (RoadInfo)lastRoad.GetComponent<RoadInfo>();
+			RoadInfo lastRoadInfo = lastRoad.GetComponent<RoadInfo>();
 			
 			// Select Exit
 			Direction exit = lastRoadInfo.m_exit[ TGUnityUtilities.RandomNumber( 0, lastRoadInfo.m_exit.Length-1)];
@@ -786,7 +786,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 					GameObject newRoad = (GameObject)roadsNotTmp[0];
 					if ( m_roads.Count > 0) {
 						GameObject lastRoad = (GameObject)m_roads[m_roads.Count-1];
-						RoadInfo lastRoadInfo = (RoadInfo)lastRoad.GetComponent<RoadInfo>();
+						RoadInfo lastRoadInfo = lastRoad.GetComponent<RoadInfo>();
 						
 						// Select Exit
 						Direction exit = lastRoadInfo.m_exit[ TGUnityUtilities.RandomNumber( 0, lastRoadInfo.m_exit.Length-1)];
@@ -815,7 +815,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 							GameObject leftRoad = (GameObject)roadsNotTmp[0];
 							if ( m_roadsLeft.Count > 0) {
 								GameObject lastRoad = (GameObject)m_roadsLeft[m_roadsLeft.Count-1];
-								RoadInfo lastRoadInfo = (RoadInfo)lastRoad.GetComponent<RoadInfo>();
+								RoadInfo lastRoadInfo = lastRoad.GetComponent<RoadInfo>();
 								
 								// Select Exit
 								Direction exit = lastRoadInfo.m_exit[ TGUnityUtilities.RandomNumber( 0, lastRoadInfo.m_exit.Length-1)];
@@ -844,7 +844,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 							GameObject rightRoad = (GameObject)roadsNotTmp[0];
 							if ( m_roadsRight.Count > 0) {
 								GameObject lastRoad = (GameObject)m_roadsRight[m_roadsRight.Count-1];
-								RoadInfo lastRoadInfo = (RoadInfo)lastRoad.GetComponent<RoadInfo>();
+								RoadInfo lastRoadInfo = lastRoad.GetComponent<RoadInfo>();
 								
 								// Select Exit
 								Direction exit = lastRoadInfo.m_exit[ TGUnityUtilities.RandomNumber( 0, lastRoadInfo.m_exit.Length-1)];
@@ -928,7 +928,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		} else if ( m_roads.Count > 0) {
 		
 			GameObject lastRoad = (GameObject)m_roads[m_roads.Count-1];
-			RoadInfo lastRoadInfo = (RoadInfo)lastRoad.GetComponent<RoadInfo>();
+			RoadInfo lastRoadInfo = lastRoad.GetComponent<RoadInfo>();
 			// pick up a random road type
 			if ( IsRotatingType(lastRoadInfo.m_type)) {
 				if ( m_envType == EnvType.kEnvType1) {
@@ -1094,7 +1094,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		// reset the touch up abilty to cover cases canceled gesture but pressed abilty would still be up after that
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for ( int i = 0; i < buttons.Length; i++) {
-			ButtonState bs = (ButtonState)buttons[i].GetComponent<ButtonState>();
+			ButtonState bs = buttons[i].GetComponent<ButtonState>();
 			if ( bs != null) {
 				bs.TouchUp();
 			}
@@ -1105,7 +1105,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 		// reset the touch up abilty to cover cases canceled gesture but pressed abilty would still be up after that
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for ( int i = 0; i < buttons.Length; i++) {
-			ButtonState bs = (ButtonState)buttons[i].GetComponent<ButtonState>();
+			ButtonState bs = buttons[i].GetComponent<ButtonState>();
 			if ( bs != null) {
 				bs.TouchUp();
 			}

@@ -230,21 +230,21 @@ public class LeaderboardController : MonoBehaviour
 	        {
 	            if (Input.GetTouch(0).phase == TouchPhase.Began)
 	            {
-                    TouchDownAt((Vector3)Input.GetTouch(0).position);
+                    TouchDownAt(Input.GetTouch(0).position);
 	            }
 	        }
 			if (Input.touchCount > 0) 
 	        {
 	            if (Input.GetTouch(0).phase == TouchPhase.Ended)
 	            {
-                    TouchUpAt((Vector3)Input.GetTouch(0).position);
+                    TouchUpAt(Input.GetTouch(0).position);
 	            }
 	        }
 			if (Input.touchCount > 0) 
 	        {
 	            if (Input.GetTouch(0).phase == TouchPhase.Canceled)
 	            {
-                    TouchCanceled((Vector3)Input.GetTouch(0).position);
+                    TouchCanceled(Input.GetTouch(0).position);
 	            }
 	        }
 		}

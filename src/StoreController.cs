@@ -384,7 +384,7 @@ public class StoreController : MonoBehaviour {
                                 if(purchase.m_coinsRequired <= coinsAvailable)
                                 {
                                     purchase.m_currentLevel++;
-                                    Unibiller.DebitBalance("gold", (decimal)purchase.m_coinsRequired);
+                                    Unibiller.DebitBalance("gold", purchase.m_coinsRequired);
                                     PreviewLabs.PlayerPrefs.SetInt(purchase.m_key, purchase.m_currentLevel);
                                     PreviewLabs.PlayerPrefs.Flush();
                                     Purchases.Instance.RefreshStoreDetails();

@@ -79,7 +79,7 @@ public class TGAdsBarController : MonoBehaviour
 				
 				for (int i = 0; i < apps.Count; ++i)
 				{
-					TGApp app = (TGApp)apps[i];
+					TGApp app = apps[i];
 					
 					++iButton;
 					
