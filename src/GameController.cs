@@ -511,7 +511,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 	#endregion
 	
 	private void CheckForHurdleRemoval() {
-		for ( int i = 0; i < m_hurles.Count; i--, i++) {
+		for ( int i = 0; i < m_hurles.Count; ) {
 			GameObject obs = ( GameObject)m_hurles[i];
 			HurdleInfo hurdleInfo = obs.GetComponent<HurdleInfo>();
 			if ( hurdleInfo.m_parentRoad.activeSelf == true) {
@@ -525,7 +525,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 	}
 	
 	private void CheckForPowerRemoval() {
-		for ( int i = 0; i < m_powers.Count; i--, i++) {
+		for ( int i = 0; i < m_powers.Count; ) {
 			GameObject power = ( GameObject)m_powers[i];
 			PowerInfo powerInfo = power.GetComponent<PowerInfo>();
 			if ( powerInfo.m_parentRoad.activeSelf == true) {
@@ -822,8 +822,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 								
 								PlaceRoad( leftRoad, lastRoad, exit);
 							} else {
-								GameObject lastRoad = newRoad;
-								PlaceRoad( leftRoad, lastRoad, Direction.kWest);
+								PlaceRoad( leftRoad, newRoad, Direction.kWest);
 							}
 							
 							leftRoad.SetActive(true);
@@ -851,8 +850,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 								
 								PlaceRoad( rightRoad, lastRoad, exit);
 							} else {
-								GameObject lastRoad = newRoad;
-								PlaceRoad( rightRoad, lastRoad, Direction.kEast);
+								PlaceRoad( rightRoad, newRoad, Direction.kEast);
 							}
 							
 							rightRoad.SetActive(true);
@@ -1116,8 +1114,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 	
 	// Implementation of LevelInfo interface
 	public string GetAsString() {
-		string retVal = string.Empty;
-		return retVal;
+		return string.Empty;
 	}
 	
 	public void ContinueFromPausedState() {

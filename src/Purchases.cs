@@ -184,11 +184,11 @@ public class Purchases
             purchase.m_coinsRequired = 10000;
             break;
         case 3:
-            purchase.m_subTitle = "Increase Score Multiplier to 5";;
+            purchase.m_subTitle = "Increase Score Multiplier to 5";
             purchase.m_coinsRequired = 100000;
             break;
         case 4:
-            purchase.m_subTitle = "Increase Score Multiplier to 6";;
+            purchase.m_subTitle = "Increase Score Multiplier to 6";
             purchase.m_coinsRequired = 500000;
             break;
         case 5:

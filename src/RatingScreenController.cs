@@ -271,8 +271,7 @@ public class RatingScreenController : MonoBehaviour
 						
 						if (finalApp.m_applink != null)
 						{
-							string str = finalApp.m_applink;
-							Utilities.OpenURL(str);
+							Utilities.OpenURL(finalApp.m_applink);
 						}
 						
 						break;

@@ -64,8 +64,7 @@ public class TGAdTicker : MonoBehaviour
             && m_currentApp != null 
             && m_currentApp.m_applink != null)
             {
-				string str = m_currentApp.m_applink;
-				Utilities.OpenURL(str);
+				Utilities.OpenURL(m_currentApp.m_applink);
 			}
 		}			
 	}
