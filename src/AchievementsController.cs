@@ -33,9 +33,9 @@ public class AchievementsController : MonoBehaviour {
 
 			GameObject tempGO = (GameObject)Instantiate( m_tilePrefab, new Vector3( m_tilePrefab.transform.position.x, m_yTop - (m_distanceBetweenLevelScreens * count), m_tilePrefab.transform.position.z ), Quaternion.identity );
 
-			AchievementsTile control_in_tile = tempGO.GetComponent<AchievementsTile>();
-			control_in_tile.m_index = achi.m_index;
-			control_in_tile.SetData( count <= highestAchievementCompleteIndex ? m_completeThumbnail : m_incompleteThumbnail, achi.m_title, achi.m_subTitle );
+			AchievementsTile tile = tempGO.GetComponent<AchievementsTile>();
+			tile.m_index = achi.m_index;
+			tile.SetData( count <= highestAchievementCompleteIndex ? m_completeThumbnail : m_incompleteThumbnail, achi.m_title, achi.m_subTitle );
 
 			m_GOs.Add( tempGO );
 
@@ -111,8 +111,8 @@ public class AchievementsController : MonoBehaviour {
 		if (Physics.Raycast (ray, out hit, 1000)) {
 
 			if (hit.transform.tag == "Button"){
-				ButtonState button_State = hit.transform.GetComponent<ButtonState>();
-				button_State.TouchDown();
+				ButtonState buttonState = hit.transform.GetComponent<ButtonState>();
+				buttonState.TouchDown();
 			}
 
 			m_touchStartY = position.y;
@@ -154,8 +154,8 @@ public class AchievementsController : MonoBehaviour {
 
 
 			if (hit.transform.tag == "Button"){
-				ButtonState button_State = hit.transform.GetComponent<ButtonState>();
-				if( button_State.m_bPressed){
+				ButtonState buttonState = hit.transform.GetComponent<ButtonState>();
+				if( buttonState.m_bPressed){
 					if( hit.transform.name == "BackButton")
 					{
 						if( SoundManager.IsSoundEnabled() ){

@@ -1139,13 +1139,13 @@ public class GameController : MonoBehaviour, LevelInfo {
 		
 		// remove the extra roads, Like if you turned right remove the roads from left
 		// and vice versa
-		if ( turnDirection == 1) //right)
+		if ( turnDirection == 1) // left
 		{
 			while( m_roadsRight.Count > 0) {
-				GameObject leftRoad = (GameObject)m_roadsRight[0];
-				ArrayList roadsNotTmp = (ArrayList)m_roadsNotInGame[(int)(leftRoad.GetComponent<RoadInfo>().m_type)];
-				leftRoad.SetActive(false);
-				roadsNotTmp.Add(leftRoad);
+				GameObject rightRoad = (GameObject)m_roadsRight[0];
+				ArrayList roadsNotTmp = (ArrayList)m_roadsNotInGame[(int)(rightRoad.GetComponent<RoadInfo>().m_type)];
+				rightRoad.SetActive(false);
+				roadsNotTmp.Add(rightRoad);
 				m_roadsRight.RemoveAt(0);
 			}
 			
@@ -1158,7 +1158,7 @@ public class GameController : MonoBehaviour, LevelInfo {
 			
 		}
 		
-		if ( turnDirection == 2) //left)
+		if ( turnDirection == 2) // right
 		{
 			while( m_roadsLeft.Count > 0) {
 				GameObject leftRoad = (GameObject)m_roadsLeft[0];
@@ -1169,9 +1169,9 @@ public class GameController : MonoBehaviour, LevelInfo {
 			}
 			
 			while( m_roadsRight.Count > 0) {
-				GameObject leftRoad = (GameObject)m_roadsRight[0];
-				m_typesInserted.Add((int)(leftRoad.GetComponent<RoadInfo>().m_type));
-				m_roads.Add(leftRoad);
+				GameObject rightRoad = (GameObject)m_roadsRight[0];
+				m_typesInserted.Add((int)(rightRoad.GetComponent<RoadInfo>().m_type));
+				m_roads.Add(rightRoad);
 				m_roadsRight.RemoveAt(0);
 			}
 		}

@@ -37,8 +37,8 @@ public class RatingScreenController : MonoBehaviour
 			                                                m_cancelButton.transform.position.z);			
 		}
 
-        GameObject ckObject = GameObject.FindGameObjectWithTag("TGCustomAds");
-        m_customAds = ckObject == null ? null : ckObject.GetComponent<TGCustomAds>();
+        GameObject customAdsObject = GameObject.FindGameObjectWithTag("TGCustomAds");
+        m_customAds = customAdsObject == null ? null : customAdsObject.GetComponent<TGCustomAds>();
 		
 		for (int i = 0; i < m_AppGOs.Length; ++i)
 		{
@@ -94,20 +94,20 @@ public class RatingScreenController : MonoBehaviour
 			
 			int size = m_customAds.m_appsWithIcon.Count > m_AppGOsRandom.Count ? m_AppGOsRandom.Count : m_customAds.m_appsWithIcon.Count;
 			
-			int i2 = -1;
+			int iAppGO = -1;
 			
 			for (int i = 0; i < temp.Count; ++i)
 			{
 				TGApp app = (TGApp)temp[i];
 				
-				++i2;
+				++iAppGO;
 				
-				if (i2 >= size)
+				if (iAppGO >= size)
 				{
 					break;
 				}
 				
-				RatingScreenFeaturedApp go = m_AppGOsRandom[i2];
+				RatingScreenFeaturedApp go = m_AppGOsRandom[iAppGO];
 				
 				if (app.m_imageTexture2D != null)
 				{
@@ -115,34 +115,34 @@ public class RatingScreenController : MonoBehaviour
 					go.m_image.renderer.material = newMaterial;
 					go.m_image.renderer.material.mainTexture = app.m_imageTexture2D;
 					
-					m_allButtonImages[i2] = 1;
+					m_allButtonImages[iAppGO] = 1;
 				}
 				else
 				{
 					go.m_image.renderer.material.mainTexture = null;
-					m_allButtonImages[i2] = 0;
+					m_allButtonImages[iAppGO] = 0;
 				}
 				
-				string tg_Title = app.m_title;
+				string title = app.m_title;
 				
-				if (tg_Title.Length > 22)
+				if (title.Length > 22)
 				{
-					tg_Title = tg_Title.Remove(20, tg_Title.Length - 20);
-					tg_Title += "..";
+					title = title.Remove(20, title.Length - 20);
+					title += "..";
 				}
 				
-				string tg_Description = app.m_description;
+				string description = app.m_description;
 				
-				if (tg_Description.Length > 33)
+				if (description.Length > 33)
 				{
-					tg_Description = tg_Description.Remove(31, tg_Description.Length - 31);
-					tg_Description += "..";
+					description = description.Remove(31, description.Length - 31);
+					description += "..";
 				}
 				
-				go.m_appTitle.text = tg_Title;
-				go.m_appDescription.text = tg_Description;
+				go.m_appTitle.text = title;
+				go.m_appDescription.text = description;
 					
-				m_appInfos[i2] = app;
+				m_appInfos[iAppGO] = app;
 			}
 		}
 	}

@@ -16,8 +16,8 @@ public class TGAdTicker : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-        GameObject ckObject = GameObject.FindGameObjectWithTag("TGCustomAds");
-        m_customAds = ckObject == null ? null : ckObject.GetComponent<TGCustomAds>();
+        GameObject customAdsObject = GameObject.FindGameObjectWithTag("TGCustomAds");
+        m_customAds = customAdsObject == null ? null : customAdsObject.GetComponent<TGCustomAds>();
 
 		renderer.enabled = false;
 	}

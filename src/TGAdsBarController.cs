@@ -16,8 +16,8 @@ public class TGAdsBarController : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-        GameObject ckObject = GameObject.FindGameObjectWithTag("TGCustomAds");
-        m_customAds = ckObject == null ? null : ckObject.GetComponent<TGCustomAds>();
+        GameObject customAdsObject = GameObject.FindGameObjectWithTag("TGCustomAds");
+        m_customAds = customAdsObject == null ? null : customAdsObject.GetComponent<TGCustomAds>();
 
 		for (int i = 0; i < m_buttons.Length; ++i)
 		{
