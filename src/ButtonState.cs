@@ -54,7 +54,7 @@ public class ButtonState : MonoBehaviour
 		{
 			m_state = state;
 
-			if(m_state == 1)
+			if(m_state == (int)BUTTON_NORMAL_STATES.NOT_SELECTED)
 			{
 				gameObject.renderer.sharedMaterial.mainTexture = m_texture1;
 			}

@@ -19,9 +19,9 @@ public class MenuController : MonoBehaviour {
 	void Start () 
 	{
 		if (SoundManager.IsSoundEnabled())
-		    m_soundButton.GetComponent<ButtonState>().SetState(2);
+		    m_soundButton.GetComponent<ButtonState>().SetState((int)ButtonState.BUTTON_NORMAL_STATES.SELECTED);
 		else
-            m_soundButton.GetComponent<ButtonState>().SetState(1);
+            m_soundButton.GetComponent<ButtonState>().SetState((int)ButtonState.BUTTON_NORMAL_STATES.NOT_SELECTED);
 		
 		if (SoundManager.IsSoundEnabled())
 		   audio.Play();
@@ -129,9 +129,9 @@ public class MenuController : MonoBehaviour {
                     {
                         SoundManager.SetSoundEnabled(SoundManager.IsSoundEnabled() ? false : true);
                         if (SoundManager.IsSoundEnabled())
-		                        m_soundButton.GetComponent<ButtonState>().SetState(2);
+		                        m_soundButton.GetComponent<ButtonState>().SetState((int)ButtonState.BUTTON_NORMAL_STATES.SELECTED);
 		                       else
-                                m_soundButton.GetComponent<ButtonState>().SetState(1);
+                                m_soundButton.GetComponent<ButtonState>().SetState((int)ButtonState.BUTTON_NORMAL_STATES.NOT_SELECTED);
 		
                         if (SoundManager.IsSoundEnabled())
                            audio.Play();

@@ -8,10 +8,10 @@ public class PauseScreenController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		if(SoundManager.IsSoundEnabled()) {
-			m_soundButton.GetComponent<ButtonState>().SetState(2);
+			m_soundButton.GetComponent<ButtonState>().SetState((int)ButtonState.BUTTON_NORMAL_STATES.SELECTED);
 		}
 		else {
-			m_soundButton.GetComponent<ButtonState>().SetState(1);
+			m_soundButton.GetComponent<ButtonState>().SetState((int)ButtonState.BUTTON_NORMAL_STATES.NOT_SELECTED);
 		}
 	}
 	
@@ -105,10 +105,10 @@ public class PauseScreenController : MonoBehaviour {
 					else if(hit.transform.name == "SoundButton") {
 						SoundManager.SetSoundEnabled(SoundManager.IsSoundEnabled() ? false : true);
 						if(SoundManager.IsSoundEnabled()) {
-							m_soundButton.GetComponent<ButtonState>().SetState(2);
+							m_soundButton.GetComponent<ButtonState>().SetState((int)ButtonState.BUTTON_NORMAL_STATES.SELECTED);
 						}
 						else {
-							m_soundButton.GetComponent<ButtonState>().SetState(1);
+							m_soundButton.GetComponent<ButtonState>().SetState((int)ButtonState.BUTTON_NORMAL_STATES.NOT_SELECTED);
 						}
 						GameObject gameController = GameObject.FindGameObjectWithTag("GameController");
 						if(gameController) {
